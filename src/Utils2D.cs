@@ -258,6 +258,21 @@ namespace CADdyAddIn
             parent_.Delete();
         }
         /// <summary>
+        /// Hands each child of class className to collect, going depth first into nested
+        /// sketchboards but not into other children.
+        /// </summary>
+        internal static void ScanSketchboards(ICADdyParent parent, string className, Action<ICADdyChild> collect)
+        {
+            for (ICADdyChild child = parent.First; child != null; child = child.Next)
+            {
+                string name = ((ICADdyObject)child).ClassInfo.Name;
+                if (name.Equals("XOpSkB2Draft"))
+                    ScanSketchboards((ICADdyParent)child, className, collect);
+                else if (name.Equals(className))
+                    collect(child);
+            }
+        }
+        /// <summary>
         /// Applies t to every leaf element, going into nested groups recognised by the class name
         /// "XOpGroup".
         /// </summary>
