@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using Xunit;
 
 namespace CADdyAddIn.Tests
@@ -5,17 +7,29 @@ namespace CADdyAddIn.Tests
     public class StartTests
     {
         [Fact]
-        public void HostStartsAddInRunsCommandAndStopsIt()
+        public void HostProgramLoadsTheAddInRunsTypedCommandsAndStopsAtTheEndOfInput()
         {
-            using (TestHost host = new TestHost())
+            string dir = Path.GetDirectoryName(typeof(AddIn).Assembly.Location);
+            ProcessStartInfo start = new ProcessStartInfo("mono", "CADdyHost.exe CADdyAddIn.dll")
             {
-                Assert.NotNull(CADdy.FrameManager);
-                string output = host.Run("Event2D.CheckAreaAll", "Event2D.Unknown");
+                WorkingDirectory = dir,
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            using (Process host = Process.Start(start))
+            {
+                host.StandardInput.WriteLine("symbol lib/a.sym A 0 0");
+                host.StandardInput.WriteLine("Event2D.CheckAreaAll");
+                host.StandardInput.WriteLine("list");
+                host.StandardInput.Close();
+                string output = host.StandardOutput.ReadToEnd();
+                Assert.True(host.WaitForExit(30000));
+                Assert.Equal(0, host.ExitCode);
                 Assert.Contains("warning: Bitte definieren Sie zuerst", output);
-                Assert.Contains("unknown command: Event2D.ExcludeArea", output);
-                Assert.Contains("unknown command: Event2D.Unknown", output);
+                Assert.Contains("1 XOpSkB2Draft scale 1 target", output);
+                Assert.Contains("2   XOpSymbol lib/a.sym A (0,0)-(10,10)", output);
             }
-            Assert.Null(CADdy.FrameManager);
         }
     }
 }

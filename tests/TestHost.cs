@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
+using CADDYMODELLib;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -8,8 +11,8 @@ using Xunit;
 namespace CADdyAddIn.Tests
 {
     /// <summary>
-    /// Starts the add-in in the host stand-in, as `mono CADdyHost.exe CADdyAddIn.dll` does, with
-    /// a fresh settings file, and collects what the host and the add-in print.
+    /// Starts the add-in in the host stand-in as its start command does, with a fresh settings
+    /// file, and collects what the host and the add-in print.
     /// </summary>
     sealed class TestHost : IDisposable
     {
@@ -39,6 +42,17 @@ namespace CADdyAddIn.Tests
                 Application.DoEvents();
             }
             return _output.ToString().Substring(start);
+        }
+
+        /// <summary>The objects of the target sketchboard of that class.</summary>
+        internal List<T> OnBoard<T>()
+        {
+            return Frame.Sketchboard.Children.OfType<T>().ToList();
+        }
+
+        internal static List<T> Children<T>(CADdyOpParentClass parent)
+        {
+            return parent.Children.OfType<T>().ToList();
         }
 
         public void Dispose()
