@@ -178,7 +178,20 @@ namespace CADdyAddIn.Tests
                 host.Run(ThreeSymbols);
                 host.Run("Event2D.PlaceLegend");
                 Assert.True(DlgPlaceLegend.IsOpen());
-                Assert.Equal(2, ((DataGridView)DlgPlaceLegend.TheDialog.Controls.Find("gridSymbols", true)[0]).Rows.Count);
+                Assert.Same(host.Host.MainWindow, DlgPlaceLegend.TheDialog.Owner);
+                Assert.Equal(2, Find<DataGridView>("gridSymbols").Rows.Count);
+                DlgPlaceLegend.SelectTab("tabPageSettings");
+                Application.DoEvents();
+                Find<TextBox>("textFactor").Focus();
+                Find<TextBox>("textFactor").Text = "2.5";
+                Find<TextBox>("textGroup").Focus();
+                Application.DoEvents();
+                Find<CheckBox>("checkName").Checked = false;
+                Application.DoEvents();
+                Legend legend = ((ActPlaceLegend)host.Frame.RunningAction).Legend;
+                Assert.Equal(2.5, legend.Factor);
+                Assert.False(legend.UseColumn[0]);
+
                 Click("buttonOK");
                 Assert.Null(DlgPlaceLegend.TheDialog);
                 Assert.Single(host.Frame.Temporary);
@@ -194,9 +207,14 @@ namespace CADdyAddIn.Tests
             }
         }
 
+        static T Find<T>(string name) where T : Control
+        {
+            return (T)DlgPlaceLegend.TheDialog.Controls.Find(name, true)[0];
+        }
+
         static void Click(string button)
         {
-            ((Button)DlgPlaceLegend.TheDialog.Controls.Find(button, true)[0]).PerformClick();
+            Find<Button>(button).PerformClick();
             Application.DoEvents();
         }
     }

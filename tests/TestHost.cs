@@ -50,7 +50,7 @@ namespace CADdyAddIn.Tests
             return Frame.Sketchboard.Children.OfType<T>().ToList();
         }
 
-        internal static List<T> Children<T>(CADdyOpParentClass parent)
+        internal static List<T> Children<T>(CADdyOpObjectClass parent)
         {
             return parent.Children.OfType<T>().ToList();
         }

@@ -105,14 +105,13 @@ namespace CADdyHost
             return list;
         }
 
-        void AddNumbered(CADdyOpParentClass parent, int depth, List<KeyValuePair<CADdyOpObjectClass, int>> list)
+        void AddNumbered(CADdyOpObjectClass parent, int depth, List<KeyValuePair<CADdyOpObjectClass, int>> list)
         {
             IEnumerable<CADdyOpObjectClass> temporary = CADdy.Frame.Temporary.Where(t => ReferenceEquals(t.Value, parent)).Select(t => t.Key);
             foreach (CADdyOpObjectClass o in parent.Children.Concat(temporary).ToList())
             {
                 list.Add(new KeyValuePair<CADdyOpObjectClass, int>(o, depth));
-                if (o is CADdyOpParentClass)
-                    AddNumbered((CADdyOpParentClass)o, depth + 1, list);
+                AddNumbered(o, depth + 1, list);
             }
         }
 

@@ -250,10 +250,14 @@ namespace CADDYMODELLib
         public IEnumerator GetEnumerator() { return Items.ToList().GetEnumerator(); }
     }
 
-    /// <summary>Base of every model object; a parent holds its children in order.</summary>
-    public abstract class CADdyOpObjectClass : CADdyOpObject, ICADdyObject, ICADdyChild, ICADdyOp2DElement
+    /// <summary>
+    /// Base of every model object. Each holds its children in order, though only the draft,
+    /// sketchboards and groups get any.
+    /// </summary>
+    public abstract class CADdyOpObjectClass : CADdyOpObject, ICADdyObject, ICADdyChild, ICADdyParent, ICADdyOp2DElement
     {
-        internal CADdyOpParentClass _parent;
+        internal CADdyOpObjectClass _parent;
+        public List<CADdyOpObjectClass> Children = new List<CADdyOpObjectClass>();
         public abstract string ClassName { get; }
         public CADdyClassInfo ClassInfo { get { return new CADdyClassInfoClass(ClassName); } }
         public ICADdyParent Parent { get { return _parent; } }
@@ -272,10 +276,26 @@ namespace CADDYMODELLib
             if (_parent != null) _parent.Remove(this);
             Deleted = true;
         }
+        public ICADdyChild First { get { return Children.Count > 0 ? Children[0] : null; } }
+        public void Add(ICADdyChild child)
+        {
+            CADdyOpObjectClass o = (CADdyOpObjectClass)child;
+            if (o._parent != null) o._parent.Remove(o);
+            o._parent = this;
+            Children.Add(o);
+        }
+        public void Remove(ICADdyChild child)
+        {
+            CADdyOpObjectClass o = (CADdyOpObjectClass)child;
+            Children.Remove(o);
+            o._parent = null;
+        }
         public object Copy()
         {
             CADdyOpObjectClass copy = (CADdyOpObjectClass)MemberwiseClone();
             copy._parent = null;
+            copy.Children = new List<CADdyOpObjectClass>();
+            foreach (CADdyOpObjectClass c in Children) copy.Add((ICADdyChild)c.Copy());
             copy.CopyParts();
             return copy;
         }
@@ -294,29 +314,8 @@ namespace CADDYMODELLib
         protected static CADdy2DPosition Copy(CADdy2DPosition p) { return new CADdy2DPositionClass(p.X, p.Y); }
     }
 
-    public abstract class CADdyOpParentClass : CADdyOpObjectClass, ICADdyParent
+    public abstract class CADdyOpParentClass : CADdyOpObjectClass
     {
-        public List<CADdyOpObjectClass> Children = new List<CADdyOpObjectClass>();
-        public ICADdyChild First { get { return Children.Count > 0 ? Children[0] : null; } }
-        public void Add(ICADdyChild child)
-        {
-            CADdyOpObjectClass o = (CADdyOpObjectClass)child;
-            if (o._parent != null) o._parent.Remove(o);
-            o._parent = this;
-            Children.Add(o);
-        }
-        public void Remove(ICADdyChild child)
-        {
-            CADdyOpObjectClass o = (CADdyOpObjectClass)child;
-            Children.Remove(o);
-            o._parent = null;
-        }
-        protected override void CopyParts()
-        {
-            List<CADdyOpObjectClass> children = Children;
-            Children = new List<CADdyOpObjectClass>();
-            foreach (CADdyOpObjectClass c in children) Add((ICADdyChild)c.Copy());
-        }
         public override void Modify(CADdy2DTransform t)
         {
             foreach (CADdyOpObjectClass c in Children) c.Modify(t);
