@@ -66,6 +66,28 @@ namespace CADdyAddIn.Tests
         }
 
         [Fact]
+        public void PlacingAgainHidesTheOldLegendRestoresItOnCancelAndReplacesItOnPlacement()
+        {
+            using (TestHost host = new TestHost())
+            {
+                host.Run(ThreeSymbols);
+                host.Run("Event2D.PlaceLegend", "val.point 0 0", "val.point 200 100");
+                CADdyOp2DGroupClass old = host.OnBoard<CADdyOp2DGroupClass>().Single();
+
+                host.Run("Event2D.PlaceLegend", "val.point 0 0");
+                Assert.Empty(host.OnBoard<CADdyOp2DGroupClass>());
+                host.Run("val.val finish", "val.break");
+                Assert.Same(old, host.OnBoard<CADdyOp2DGroupClass>().Single());
+                Assert.Equal("(200,74)-(290,100)", old.Box2D.ToString());
+
+                host.Run("Event2D.PlaceLegend", "val.point 0 0", "val.point 50 50");
+                CADdyOp2DGroupClass legend = host.OnBoard<CADdyOp2DGroupClass>().Single();
+                Assert.True(old.Deleted);
+                Assert.Equal("(50,24)-(140,50)", legend.Box2D.ToString());
+            }
+        }
+
+        [Fact]
         public void ValueEventsKeepOldValuesForBadInputAndAnswerZeroWhenNothingChanged()
         {
             using (TestHost host = new TestHost())

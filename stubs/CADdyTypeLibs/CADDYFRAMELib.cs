@@ -187,7 +187,6 @@ namespace CADDYFRAMELib
         bool _draining;
         int _lastCommandId;
         WeakReference _selectionFilter = new WeakReference(null);
-        WeakReference _pointDefFilter = new WeakReference(null);
 
         /// <summary>Runs a command of the host's own; false when it is not one.</summary>
         public Func<string, bool> HostCommand;
@@ -232,20 +231,18 @@ namespace CADDYFRAMELib
         public CADdyOpObjectList GlobalSelectionList { get { return Selection; } }
         public CADdyFrameOptionsPools OptionsPools { get { return TextOptions; } }
 
+        /// <summary>Points are taken as typed, so the filter changes nothing here.</summary>
         public ICADdyPointDefFilter UsePointDefFilter(tagFLTPOINTDEFFLAG flags)
         {
-            CADdyPointDefFilterClass filter = new CADdyPointDefFilterClass { Flags = flags };
-            _pointDefFilter = new WeakReference(filter);
-            return filter;
+            return new CADdyPointDefFilterClass { Flags = flags };
         }
+        /// <summary>The filter is in force until the add-in drops it and the collector finalizes it.</summary>
         public ICADdySelectionFilter UseSelectionFilterWithTypes(tagFLTSELECTIONFLAG flags, tagFLTSELECTIONFLAG2 flags2, CADdyClassList classes)
         {
             CADdySelectionFilterClass filter = new CADdySelectionFilterClass { ClassNames = ((CADdyClassListClass)classes).Names };
             _selectionFilter = new WeakReference(filter);
             return filter;
         }
-        /// <summary>A filter is in force until the add-in drops it and the collector finalizes it.</summary>
-        public bool PointDefFilterInForce { get { return _pointDefFilter.IsAlive; } }
 
         public ICADdyOp2DSketchboard TargetOp2DSketchboard { get { return Sketchboard; } }
         public ICADdyOp2DDraft TargetOp2DDraft { get { return Draft; } }
