@@ -206,8 +206,8 @@ namespace CADdyAddIn.Tests
                 Application.DoEvents();
                 Find<TextBox>("textFactor").Focus();
                 Find<TextBox>("textFactor").Text = "2.5";
-                Find<TextBox>("textGroup").Focus();
-                Application.DoEvents();
+                // One click on a checkbox: the field is left and the box ticked before any message.
+                Find<CheckBox>("checkName").Focus();
                 Find<CheckBox>("checkName").Checked = false;
                 Application.DoEvents();
                 Legend legend = ((ActPlaceLegend)host.Frame.RunningAction).Legend;

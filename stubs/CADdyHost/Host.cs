@@ -25,7 +25,6 @@ namespace CADdyHost
         {
             MainWindow.Show();
             CADdy.UI.MainWindowHandle = MainWindow.Handle.ToInt32();
-            CADdy.Frame.Post = action => MainWindow.BeginInvoke(action);
             CADdy.Frame.HostCommand = RunHostCommand;
             Assembly assembly = Assembly.LoadFrom(addInPath);
             Type start = assembly.GetTypes().First(t => typeof(ICADdyAddIn).IsAssignableFrom(t) && !t.IsAbstract);
@@ -36,7 +35,7 @@ namespace CADdyHost
 
         public void Execute(string line)
         {
-            CADdy.Frame.Execute(line);
+            CADdy.Frame.SendCommand(line);
         }
 
         /// <summary>Ends the running action, stops the add-in and closes the main window.</summary>

@@ -176,10 +176,9 @@ namespace CADDYFRAMELib
     }
 
     /// <summary>
-    /// The frame with its target, undo, refresh managers and the command queue. Sent commands run
-    /// in order once the current call returns: inside a running command they are queued, from
-    /// elsewhere (a dialog's button) they are handed to Post, which the host sets to run them on its
-    /// UI thread later.
+    /// The frame with its target, undo, refresh managers and the command queue. A command sent
+    /// while none runs (a typed line, a dialog's event) runs at once; what it sends in turn is
+    /// queued and runs in order once it returns.
     /// </summary>
     public class CADdyFrameManagerClass : ICADdyFrameManager, ICADdyTargetManager, ICADdyUndoRedoManager, ICADdyGraficRefreshManager
     {
@@ -192,7 +191,6 @@ namespace CADDYFRAMELib
         public Func<string, bool> HostCommand;
         /// <summary>Runs an add-in command with a new command id; false when it is not the add-in's.</summary>
         public Func<string, int, int, bool> AddInCommand;
-        public Action<Action> Post;
 
         public ICADdyActionEventSink RunningAction { get; private set; }
         public readonly CADdyOp2DDraftClass Draft = new CADdyOp2DDraftClass();
@@ -264,15 +262,6 @@ namespace CADDYFRAMELib
         public void SendCommand(string command)
         {
             _commands.Enqueue(command);
-            if (_draining) return;
-            if (Post != null) Post(Drain);
-            else Drain();
-        }
-
-        /// <summary>Runs a typed line now, with whatever it sends after it.</summary>
-        public void Execute(string line)
-        {
-            _commands.Enqueue(line);
             if (!_draining) Drain();
         }
 
