@@ -293,6 +293,9 @@ namespace CADdyAddIn
                 }
                 return 1;
             }
+            // Turning and corner keys act on the preview, which exists only while placing.
+            if (_state != State.PLACE_LEGEND)
+                return 0;
             if (sICADdyCommandEvent.Command.FullName.Equals(".view.scroll_right"))
             {
                 ParaEvent para = ParaEvent.Current();

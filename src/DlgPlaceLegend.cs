@@ -77,7 +77,8 @@ namespace CADdyAddIn
 
         /// <summary>
         /// Takes the legend from the action and registers this form as the singleton, so
-        /// UpdateDialog and the tab helpers reach it.
+        /// UpdateDialog and the tab helpers reach it. Without a legend the form is closed, which
+        /// disposes it, and it is not registered.
         /// </summary>
         private DlgPlaceLegend(ActPlaceLegend action)
         {
@@ -87,7 +88,8 @@ namespace CADdyAddIn
                 _legend  = action.Legend;
             if (_legend  == null)
                 Close();
-            _theDialog      = this;
+            else
+                _theDialog      = this;
         }
 
         protected override void Dispose(bool disposing)
@@ -553,18 +555,20 @@ namespace CADdyAddIn
             CloseDialog();
             DlgPlaceLegend      form    = new DlgPlaceLegend(action);
             CADdyMainWindow     parent  = new CADdyMainWindow(); 
+            if (form.IsDisposed)
+                return          DialogResult.Cancel;
             return              form.ShowDialog(parent);
         }
 
         /// <summary>
         /// Reuses an existing instance, so the action is used only when none exists. A hidden
-        /// instance is shown again rather than replaced.
+        /// instance is shown again rather than replaced. An action without a legend shows nothing.
         /// </summary>
         internal static void    ShowDialog(ActPlaceLegend action)
         {
             if (_theDialog      == null)
-                _theDialog      = new DlgPlaceLegend(action);
-            if (!IsOpen())
+                new DlgPlaceLegend(action);
+            if (_theDialog != null  &&  !IsOpen())
                 _theDialog.Show(new CADdyMainWindow());
         }
 

@@ -251,6 +251,7 @@ namespace CADdyAddIn
             e._groupName = _groupName;
             e._allInDrawing = _allInDrawing;
             e._showFullName = _showFullName;
+            e._summaryMode = _summaryMode;
             e._textStyle = _textStyle;
             e._factor = _factor;
             e._useColumn[0] = _useColumn[0];
@@ -669,8 +670,7 @@ namespace CADdyAddIn
                     if (obj.ClassInfo.Name.Equals("XOpSkB2Draft"))
                     {
                         ICADdyOp2DSketchboard skbObj = (ICADdyOp2DSketchboard)child;
-                        scaleSkB = skbObj.Scale;
-                        ScanChildren((ICADdyParent)child, scaleSkB);
+                        ScanChildren((ICADdyParent)child, skbObj.Scale);
                     }
                     else if (obj.ClassInfo.Name.Equals("XOpGroup"))
                     {

@@ -216,10 +216,9 @@ namespace CADdyAddIn
         /// </summary>
         internal static ICADdyOp2DGroup CreateSector(double radius, Position2D pos1, Vector2D vecX, double lengthX, Vector2D vecY, double lengthY)
         {
-            // The center is found from pos1, vecX and radius; the added term has length 1 when
-            // vecX is normalised.
-            Position2D center = new Position2D(pos1.X - vecX.X * radius + vecX.Y / vecX.Length,
-                                               pos1.Y - vecX.Y * radius - vecX.X / vecX.Length);
+            // The center lies radius back from pos1 along vecX, so the arc starts at pos1.
+            Position2D center = new Position2D(pos1.X - vecX.X / vecX.Length * radius,
+                                               pos1.Y - vecX.Y / vecX.Length * radius);
             double grad = vecX.Grad;
             // Example: lengthX 10 at radius 5 gives 10/5 rad, about 114.6 degrees. A zero radius
             // divides by zero.
@@ -233,8 +232,8 @@ namespace CADdyAddIn
         /// </summary>
         internal static void UpdateSector(ICADdyOp2DGroup group, double radius, Position2D pos1, Vector2D vecX, double lengthX, Vector2D vecY, double lengthY)
         {
-            Position2D center = new Position2D(pos1.X - vecX.X * radius + vecX.Y / vecX.Length,
-                                               pos1.Y - vecX.Y * radius - vecX.X / vecX.Length);
+            Position2D center = new Position2D(pos1.X - vecX.X / vecX.Length * radius,
+                                               pos1.Y - vecX.Y / vecX.Length * radius);
             double grad = vecX.Grad;
             double gradRel = lengthX / radius * (180.0 / Math.PI);
 
@@ -250,9 +249,12 @@ namespace CADdyAddIn
             ICADdyChild obj;
             for (obj = parent.First; obj != null; obj = parent.First)
             {
-                // Each child is cast to ICADdyParent, so this only works where every child can be
-                // treated as a parent.
-                DeleteSubtree((ICADdyParent)obj);
+                // A child that is no parent, such as a segment, is deleted on its own.
+                ICADdyParent child = obj as ICADdyParent;
+                if (child != null)
+                    DeleteSubtree(child);
+                else
+                    ((ICADdyObject)obj).Delete();
             }
             ICADdyObject parent_ = (ICADdyObject)parent;
             parent_.Delete();

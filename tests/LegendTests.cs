@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -117,7 +118,8 @@ namespace CADdyAddIn.Tests
             using (TestHost host = new TestHost())
             {
                 host.Run(ThreeSymbols);
-                host.Run("Event2D.PlaceLegend", "val.point 0 0", ".op.mani.hotkey_toggle", "move 100 100");
+                host.Run("Event2D.PlaceLegend", ".view.scroll_left", ".op.mani.hotkey_toggle");
+                host.Run("val.point 0 0", ".op.mani.hotkey_toggle", "move 100 100");
                 CADdyOp2DGroupClass preview = (CADdyOp2DGroupClass)host.Frame.Temporary.Keys.Single();
                 Assert.Equal("(10,74)-(100,100)", preview.Box2D.ToString());
 
@@ -166,6 +168,21 @@ namespace CADdyAddIn.Tests
         }
 
         [Fact]
+        public void DeletingAnOutlineGroupDeletesItsSegmentsToo()
+        {
+            using (TestHost host = new TestHost())
+            {
+                CADdyOp2DGroupClass box = (CADdyOp2DGroupClass)Utils2D.CreateBox(new Position2D(0, 0),
+                    new Position2D(10, 0), new Position2D(10, 10), new Position2D(0, 10));
+                List<CADdyOp2DStraSegClass> lines = TestHost.Children<CADdyOp2DStraSegClass>(box);
+
+                Utils2D.DeleteSubtree(box);
+                Assert.True(box.Deleted);
+                Assert.Equal(4, lines.Count(l => l.Deleted));
+            }
+        }
+
+        [Fact]
         public void SettingsAreWrittenAndReadBackThroughTheSettingsFile()
         {
             using (TestHost host = new TestHost())
@@ -189,6 +206,11 @@ namespace CADdyAddIn.Tests
                 Assert.Equal(10.0, e._headerHeight);
                 Assert.Equal(new[] { "ParaEvent" }, IniFile.GetCategories(ParaEvent.IniFileName));
                 Assert.DoesNotContain("headerHeight", IniFile.GetKeys(ParaEvent.IniFileName, "ParaEvent"));
+
+                Legend legend = new Legend();
+                legend.SetSummaryMode("IGNORE_LIBRARY");
+                legend.WriteSettings();
+                Assert.Equal(Legend.LegendSummaryMode.IGNORE_LIBRARY, ParaEvent.Current()._summaryMode);
             }
         }
 
@@ -198,6 +220,8 @@ namespace CADdyAddIn.Tests
             using (TestHost host = new TestHost())
             {
                 host.Run(ThreeSymbols);
+                DlgPlaceLegend.ShowDialog(null);
+                Assert.Null(DlgPlaceLegend.TheDialog);
                 host.Run("Event2D.PlaceLegend");
                 Assert.True(DlgPlaceLegend.IsOpen());
                 Assert.Same(host.Host.MainWindow, DlgPlaceLegend.TheDialog.Owner);

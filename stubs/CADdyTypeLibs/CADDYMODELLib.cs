@@ -251,16 +251,16 @@ namespace CADDYMODELLib
     }
 
     /// <summary>
-    /// Base of every model object. Each holds its children in order, though only the draft,
-    /// sketchboards and groups get any.
+    /// Base of every model object. Each keeps a list of children, though only the draft,
+    /// sketchboards and groups are parents and get any.
     /// </summary>
-    public abstract class CADdyOpObjectClass : CADdyOpObject, ICADdyObject, ICADdyChild, ICADdyParent, ICADdyOp2DElement
+    public abstract class CADdyOpObjectClass : CADdyOpObject, ICADdyObject, ICADdyChild, ICADdyOp2DElement
     {
         internal CADdyOpObjectClass _parent;
         public List<CADdyOpObjectClass> Children = new List<CADdyOpObjectClass>();
         public abstract string ClassName { get; }
         public CADdyClassInfo ClassInfo { get { return new CADdyClassInfoClass(ClassName); } }
-        public ICADdyParent Parent { get { return _parent; } }
+        public ICADdyParent Parent { get { return (ICADdyParent)_parent; } }
         public ICADdyChild Next
         {
             get
@@ -314,7 +314,7 @@ namespace CADDYMODELLib
         protected static CADdy2DPosition Copy(CADdy2DPosition p) { return new CADdy2DPositionClass(p.X, p.Y); }
     }
 
-    public abstract class CADdyOpParentClass : CADdyOpObjectClass
+    public abstract class CADdyOpParentClass : CADdyOpObjectClass, ICADdyParent
     {
         public override void Modify(CADdy2DTransform t)
         {
