@@ -554,9 +554,9 @@ namespace CADdyAddIn
         {
             CloseDialog();
             DlgPlaceLegend      form    = new DlgPlaceLegend(action);
-            CADdyMainWindow     parent  = new CADdyMainWindow(); 
             if (form.IsDisposed)
                 return          DialogResult.Cancel;
+            CADdyMainWindow     parent  = new CADdyMainWindow(); 
             return              form.ShowDialog(parent);
         }
 
